@@ -1,0 +1,5 @@
+// A thing that draws immediate-mode GUI, called by GUIDrawer.
+public interface IGUI
+{
+  void OnDGUI();
+}
