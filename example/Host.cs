@@ -32,10 +32,16 @@ public class Host
         Engine.Trace(Engine.Describe());
         break;
       case "click":
-        GUIControl target = GUI.controls.FirstOrDefault(c => c.text == rest);
+        // A selection grid's cell is found by its text too.
+        GUIControl target = GUI.controls.FirstOrDefault(c => c.text == rest || c.kind == "grid" && c.text.Split('|').Contains(rest));
         if (numbers.Length == 2 && !float.IsNaN(numbers[0] + numbers[1])) Drag(numbers[0], numbers[1], numbers[0], numbers[1], 0);
-        else if (target != null) Drag(target.rect.x + target.rect.width / 2, target.rect.y + target.rect.height / 2, target.rect.x + target.rect.width / 2, target.rect.y + target.rect.height / 2, 0);
-        else Engine.Trace("no control \"" + rest + "\"");
+        else if (target == null) Engine.Trace("no control \"" + rest + "\"");
+        else
+        {
+          string[] cells = target.text.Split('|');
+          float width = target.rect.width / cells.Length, x = target.rect.x + width * (Array.IndexOf(cells, rest) + 0.5f);
+          Drag(x, target.rect.y + target.rect.height / 2, x, target.rect.y + target.rect.height / 2, 0);
+        }
         break;
       case "drag":
         Drag(numbers[0], numbers[1], numbers[2], numbers[3], 10);
@@ -98,7 +104,8 @@ public class Host
       Frames(1);
     }
     Input.Mouse(x2, y2, false);
-    Frames(1);
+    // One more frame draws the screen that the release led to.
+    Frames(2);
   }
 
   static void Frames(int count)

@@ -296,6 +296,7 @@ public class MenuManager : MonoBehaviour, IGUI
           }
           break;
         case MenuState.JoystickSetup:
+          joystickSetupState = JoystickSetupState.Fire;
           menuState = MenuState.Options;
           break;
       }

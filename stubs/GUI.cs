@@ -30,7 +30,7 @@ namespace UnityEngine
     public string kind, text, value;
     public Rect rect;
     public bool disabled;
-    public override string ToString() => $"{kind} \"{text}\" {rect}" + (value == null ? "" : " " + value) + (disabled ? " disabled" : "");
+    public override string ToString() => $"{kind} \"{text?.Replace("\n", "\\n")}\" {rect}" + (value == null ? "" : " " + value) + (disabled ? " disabled" : "");
   }
 
   public static class GUI

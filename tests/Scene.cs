@@ -1,4 +1,6 @@
-// Runs the menu scene as the start does, one new run a test, and returns what each command printed.
+// Runs the menu scene as the start does, one new run a test, and returns what the commands printed.
+using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -19,5 +21,19 @@ public class Scene
     output.GetStringBuilder().Clear();
     foreach (string command in commands) host.Run(command);
     return output.ToString();
+  }
+
+  // The start in a process of its own, for what is kept once a run; downloads go through the proxy given.
+  public static string Start(string proxy, params string[] commands)
+  {
+    ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
+      { RedirectStandardInput = true, RedirectStandardOutput = true };
+    info.Environment["HTTP_PROXY"] = proxy;
+    using Process process = Process.Start(info);
+    process.StandardInput.Write(string.Join("\n", commands) + "\n");
+    process.StandardInput.Close();
+    string printed = process.StandardOutput.ReadToEnd();
+    process.WaitForExit();
+    return printed;
   }
 }
