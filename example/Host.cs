@@ -34,13 +34,13 @@ public class Host
       case "click":
         // A selection grid's cell is found by its text too.
         GUIControl target = GUI.controls.FirstOrDefault(c => c.text == rest || c.kind == "grid" && c.text.Split('|').Contains(rest));
-        if (numbers.Length == 2 && !float.IsNaN(numbers[0] + numbers[1])) Drag(numbers[0], numbers[1], numbers[0], numbers[1], 0);
+        if (numbers.Length == 2 && !float.IsNaN(numbers[0] + numbers[1])) Drag(numbers[0], numbers[1], numbers[0], numbers[1], 1);
         else if (target == null) Engine.Trace("no control \"" + rest + "\"");
         else
         {
           string[] cells = target.text.Split('|');
           float width = target.rect.width / cells.Length, x = target.rect.x + width * (Array.IndexOf(cells, rest) + 0.5f);
-          Drag(x, target.rect.y + target.rect.height / 2, x, target.rect.y + target.rect.height / 2, 0);
+          Drag(x, target.rect.y + target.rect.height / 2, x, target.rect.y + target.rect.height / 2, 1);
         }
         break;
       case "drag":
@@ -93,19 +93,18 @@ public class Host
     return !Engine.quit;
   }
 
-  // A press, a move over the given frames, and a release.
+  // A press, then a move over the given frames, the last of which releases.
   void Drag(float x1, float y1, float x2, float y2, int steps)
   {
     Input.Mouse(x1, y1, true);
     Frames(1);
     for (int i = 1; i <= steps; i++)
     {
-      Input.Mouse(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, true);
+      Input.Mouse(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, i < steps);
       Frames(1);
     }
-    Input.Mouse(x2, y2, false);
     // One more frame draws the screen that the release led to.
-    Frames(2);
+    Frames(1);
   }
 
   static void Frames(int count)

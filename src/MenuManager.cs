@@ -888,7 +888,7 @@ public class MenuManager : MonoBehaviour, IGUI
           roomData.Add("full", 0);
           // The level is taken from the new-mode range, which starts right after the survival
           // levels.
-          int level = UnityEngine.Random.Range(levelTextures.Length - 1, newModeTextures.Length - 1);
+          int level = UnityEngine.Random.Range(levelTextures.Length - 1, levelTextures.Length - 1 + newModeTextures.Length - 1);
           roomData.Add("level", level);
           PlayerPrefs.SetInt("LevelToBeLoaded", level);
           RoomOptions ro = new RoomOptions();
@@ -1319,7 +1319,6 @@ public class MenuManager : MonoBehaviour, IGUI
     if (scrollType == ScrollType.Rooms) roomLerpTimer = 0f;
     if (scrollType == ScrollType.Buy) buyLerpTimer = 0f;
     if (scrollType == ScrollType.Mode) modeLerpTimer = 0f;
-    isModeScrolling = false;
     scrollType = ScrollType.None;
   }
 

@@ -30,7 +30,7 @@ public static class Utility
 
   public static string RandomRoomName()
   {
-    return "Room " + Random.Range(1000, 10000);
+    return "Room" + Random.Range(1000, 10000);
   }
 
   // Flag f of an 8 by 8 atlas, counted along rows; 63 is the last cell.

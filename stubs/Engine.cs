@@ -40,7 +40,7 @@ namespace UnityEngine
       T component = new T { name = name, gameObject = this };
       components.Add(component);
       // A component added to a running scene wakes at once; a scene being built wakes in Engine.Wake.
-      if (Engine.awake) Engine.Call(component, "Awake");
+      if (Engine.awake) Engine.Awake(component);
       return component;
     }
 
@@ -59,6 +59,7 @@ namespace UnityEngine
   public class Component : Object
   {
     public GameObject gameObject;
+    internal bool awakened;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     // What the host's "objects" command prints of this component.
@@ -143,8 +144,14 @@ namespace UnityEngine
     // Awake for every component of the scene's active objects, once their fields are wired.
     public static void Wake()
     {
-      foreach (Component component in Components().ToArray()) Call(component, "Awake");
+      foreach (Component component in Components().Where(c => !c.awakened).ToArray()) Awake(component);
       awake = true;
+    }
+
+    internal static void Awake(Component component)
+    {
+      component.awakened = true;
+      Call(component, "Awake");
     }
 
     public static void Frame()
@@ -205,7 +212,7 @@ namespace UnityEngine
         objects.Remove(o);
         coroutines.RemoveAll(c => c.owner.gameObject == o);
       }
-      awake = objects.Count > 0;
+      awake = false;
     }
 
     static IEnumerable<Component> Components() => objects.Where(o => o.activeSelf).SelectMany(o => o.components);

@@ -95,11 +95,11 @@ namespace UnityEngine
       return Clicked(Draw("toggle", position, text, value ? "on" : "off")) ? !value : value;
     }
 
-    // The thumb follows a press that began inside the slider.
+    // The thumb follows a press that began inside the slider, until its release.
     public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
     {
       GUIControl control = Draw("slider", position, string.Empty);
-      if (enabled && Input.GetMouseButton(0) && control.rect.Contains(pressPosition))
+      if (enabled && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && control.rect.Contains(pressPosition))
       {
         value = Mathf.Clamp(leftValue + (Mouse.x - control.rect.x) / control.rect.width * (rightValue - leftValue), leftValue, rightValue);
       }

@@ -84,7 +84,7 @@ public static class PhotonNetwork
   public static int countOfPlayersInRooms => rooms.Sum(r => r.playerCount);
   public static int countOfPlayersOnMaster => connected && room == null ? 1 : 0;
 
-  private static readonly List<Room> rooms = new List<Room>();
+  internal static readonly List<Room> rooms = new List<Room>();
   private static readonly List<(string, object)> queue = new List<(string, object)>();
   private static PhotonHandler handler;
   private static bool reachable = true;
