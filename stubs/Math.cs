@@ -63,8 +63,8 @@ namespace UnityEngine
   public static class Random
   {
     private static readonly System.Random random = new System.Random();
-    // The upper bound is excluded for ints and included for floats, as in Unity.
-    public static int Range(int min, int max) => max > min ? random.Next(min, max) : min;
+    // The upper bound is excluded for ints and included for floats, as in Unity; swapped bounds are swapped back.
+    public static int Range(int min, int max) => random.Next(Math.Min(min, max), Math.Max(min, max));
     public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
   }
 }
