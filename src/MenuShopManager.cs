@@ -72,17 +72,18 @@ public class MenuShopManager : MonoBehaviour, IGUI
     DGUI.Label(20f, 1f, 16f, 2f, tabs[tab], DGUI.HAlign.CENTER);
 
     List<string> products = Products();
-    buyScroll = GUI.BeginScrollView(DGUI.Rect(4f, 4f, 32f, 15f, DGUI.HAlign.LEFT), buyScroll, DGUI.Rect(4f, 4f, 31f, Mathf.Max(15f, 3f * products.Count), DGUI.HAlign.LEFT), GUIStyle.none, GUIStyle.none);
+    // Rows are 4 grid rows apart in a view 14 rows high.
+    buyScroll = GUI.BeginScrollView(DGUI.Rect(4f, 5f, 32f, 14f, DGUI.HAlign.LEFT), buyScroll, DGUI.Rect(4f, 5f, 31f, Mathf.Max(14f, 4f * products.Count), DGUI.HAlign.LEFT), GUIStyle.none, GUIStyle.none);
     for (int i = 0; i < products.Count; i++)
     {
-      DGUI.Label(5f, 4f + i * 3, 20f, 2.5f, products[i], DGUI.HAlign.LEFT);
+      DGUI.Label(5f, 5f + i * 4, 20f, 3f, products[i], DGUI.HAlign.LEFT);
       if (PlayerPrefs.GetInt(Key(products[i])) == 1)
       {
         GUI.enabled = false;
-        DGUI.Button(26f, 4f + i * 3, 8f, 2.5f, "OWNED", DGUI.HAlign.LEFT);
+        DGUI.Button(26f, 5f + i * 4, 8f, 3f, "OWNED", DGUI.HAlign.LEFT);
         GUI.enabled = purchaseState == PurchaseState.None;
       }
-      else if (DGUI.Button(26f, 4f + i * 3, 8f, 2.5f, "BUY", DGUI.HAlign.LEFT))
+      else if (DGUI.Button(26f, 5f + i * 4, 8f, 3f, "BUY", DGUI.HAlign.LEFT))
       {
         Buy(products[i]);
       }

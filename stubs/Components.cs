@@ -72,10 +72,10 @@ namespace UnityEngine
     internal override string State() => base.State() + string.Concat(parameters.Select(p => $" {p.Key}={p.Value}"));
   }
 
-  // A real HTTP GET; a coroutine that yields it waits for the download.
+  // A real HTTP GET, through the proxy set at the time; a coroutine that yields it waits for the download.
   public class WWW : IDisposable
   {
-    private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+    private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
     private readonly Task download;
     public string text;
     public string error;
@@ -100,7 +100,7 @@ namespace UnityEngine
       }
     }
 
-    public void Dispose() { }
+    public void Dispose() { client.Dispose(); }
   }
 }
 

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -11,11 +10,6 @@ public class CoopTests
     Scene scene = new Scene();
     scene.Run("click CO-OP PLAY", "wait 0.3", "click " + mode, "wait 0.3");
     return scene;
-  }
-
-  static float ScrollY(string screen, string view)
-  {
-    return float.Parse(Regex.Matches(screen, "scrollview \"\" " + view + " \\S+ [\\d.]+,([\\d.]+)")[^1].Groups[1].Value, CultureInfo.InvariantCulture);
   }
 
   [Fact]
@@ -169,7 +163,7 @@ public class CoopTests
     Scene scene = Lobby("Survival");
     string dragged = scene.Run("drag 400 600 400 550", "screen");
     string flung = scene.Run("wait 1.1", "drag 1080 600 1080 550", "wait 1.1", "screen");
-    Assert.InRange(ScrollY(dragged, "0,162"), 1, ScrollY(flung, "0,162") - 1);
-    Assert.True(ScrollY(flung, "992,162") > 0);
+    Assert.InRange(Scene.ScrollY(dragged, "0,162"), 1, Scene.ScrollY(flung, "0,162") - 1);
+    Assert.True(Scene.ScrollY(flung, "992,162") > 0);
   }
 }

@@ -1,7 +1,9 @@
 // Runs the menu scene as the start does, one new run a test, and returns what the commands printed.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,5 +37,11 @@ public class Scene
     string printed = process.StandardOutput.ReadToEnd();
     process.WaitForExit();
     return printed;
+  }
+
+  // The vertical scroll of the last scroll view drawn at that place.
+  public static float ScrollY(string screen, string view)
+  {
+    return float.Parse(Regex.Matches(screen, "scrollview \"\" " + view + " \\S+ [\\d.]+,([\\d.]+)")[^1].Groups[1].Value, CultureInfo.InvariantCulture);
   }
 }
