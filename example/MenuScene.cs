@@ -43,7 +43,8 @@ public static class MenuScene
     zombie.AddComponent<ZombieScream>().shout = shout;
     menuManager.zombieAS = new[] { scream, shout };
 
-    light.AddComponent<FlickLight>().lightSource = light.AddComponent<Light>();
+    Light lamp = light.AddComponent<Light>();
+    light.AddComponent<FlickLight>().lightSource = lamp;
 
     swat.AddComponent<SkinnedMeshRenderer>().materials = new[] { menuManager.outfits[0], new Material { name = "flag" } };
     menuManager.swat = swat;

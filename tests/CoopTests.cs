@@ -74,6 +74,7 @@ public class CoopTests
     Assert.Contains("Alpha", filtered);
     Assert.DoesNotContain("Hard", filtered);
     Assert.Single(Regex.Matches(filtered, "button \"Create\""));
+    Assert.Contains("Hard", scene.Run("click all", "wait 0.3", "screen"));
 
     Assert.Contains("LoadLevel loading", scene.Run("click Join", "wait 0.1"));
     Assert.Equal(new object[] { "Alpha", 3, true, false, 2 }, new object[] { PhotonNetwork.room.name, PhotonNetwork.room.playerCount, PhotonNetwork.room.visible, PhotonNetwork.isMessageQueueRunning, PlayerPrefs.GetInt("LevelToBeLoaded") });

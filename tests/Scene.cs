@@ -25,12 +25,11 @@ public class Scene
     return output.ToString();
   }
 
-  // The start in a process of its own, for what is kept once a run; downloads go through the proxy given.
-  public static string Start(string proxy, params string[] commands)
+  // The start in a process of its own, for what is kept once a run.
+  public static string Start(params string[] commands)
   {
     ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
       { RedirectStandardInput = true, RedirectStandardOutput = true };
-    info.Environment["HTTP_PROXY"] = proxy;
     using Process process = Process.Start(info);
     process.StandardInput.Write(string.Join("\n", commands) + "\n");
     process.StandardInput.Close();

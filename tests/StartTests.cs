@@ -95,7 +95,7 @@ public class StartTests
   [Fact]
   public void NotificationsAreRegisteredOnSinglePlayOnceARun()
   {
-    string printed = Scene.Start("", "screen", "click SINGLE PLAY", "key escape", "click SINGLE PLAY", "quit");
+    string printed = Scene.Start("screen", "click SINGLE PLAY", "key escape", "click SINGLE PLAY", "quit");
     Assert.Single(printed.Split('\n'), line => line == "RegisterForNotifications Badge, Sound, Alert");
   }
 
