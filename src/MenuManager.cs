@@ -227,10 +227,10 @@ public class MenuManager : MonoBehaviour, IGUI
           Mivalix.Ads.AdManager.minInterstitialDisplayPeriodInSec = int.Parse ( dox.DocumentElement.SelectSingleNode("cob").SelectSingleNode("adperiodsec").InnerText);
         }
         catch {}
-        
-        www.Dispose();
-        www = null; 
       } 
+      
+      www.Dispose();
+      www = null; 
     }   
   }
   
@@ -895,7 +895,7 @@ public class MenuManager : MonoBehaviour, IGUI
           ro.customRoomProperties = roomData;
           ro.cleanupCacheOnLeave = false;
           ro.customRoomProperties = roomData;
-          ro.maxPlayers = 4;
+          ro.maxPlayers = 12;
           ro.isOpen = true;
           ro.isVisible = false;
           ro.customRoomPropertiesForLobby = new string[] { "level", "wave" };

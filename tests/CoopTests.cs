@@ -114,6 +114,7 @@ public class CoopTests
 
     Lobby("Deathmatch").Run("click RANDOM JOIN", "wait 0.1");
     Assert.InRange((int)PhotonNetwork.room.customProperties["level"], 6, 8);
+    Assert.Equal(12, PhotonNetwork.room.maxPlayers);
     Assert.Equal(PhotonNetwork.room.customProperties["level"], PlayerPrefs.GetInt("LevelToBeLoaded"));
   }
 
