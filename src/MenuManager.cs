@@ -61,8 +61,8 @@ public class MenuManager : MonoBehaviour, IGUI
   private Vector2 filterScroll = Vector2.zero;
   private Vector2 buyScroll = Vector2.zero;
   private Vector2 modeScroll = Vector2.zero;
-  private Vector3 deltaPosition = (Vector3)Vector2.zero;
-  private Vector3 prevMousePosition = (Vector3)Vector2.zero;
+  private Vector3 deltaPosition = Vector3.zero;
+  private Vector3 prevMousePosition = Vector3.zero;
   private RoomInfo[] rooms;
   private RoomInfo[] filteredRooms;
   private RoomInfo[] filteredJoinableRooms;
@@ -115,7 +115,7 @@ public class MenuManager : MonoBehaviour, IGUI
 
     Application.targetFrameRate = 60;
     // The screen is kept awake, since the menu can sit idle while waiting for the network.
-    Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+    Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
     DGUI.CalculateSizes();
 
@@ -1333,11 +1333,11 @@ public class MenuManager : MonoBehaviour, IGUI
       // A touch just above a list therefore still grabs it.
       Rect roomRect = new Rect(0, 4 * DGUI.GridHeight, DGUI.GridWidth * 31, DGUI.GridHeight * 14);
       Rect filterRect = new Rect(DGUI.GridWidth * 31, 4 * DGUI.GridHeight, DGUI.GridWidth * 9, DGUI.GridHeight * 14);
-      if (InputControl.IsInRect((Vector2)Input.mousePosition, roomRect))
+      if (InputControl.IsInRect(Input.mousePosition, roomRect))
       {
         scrollType = ScrollType.Rooms;
       }
-      else if (InputControl.IsInRect((Vector2)Input.mousePosition, filterRect))
+      else if (InputControl.IsInRect(Input.mousePosition, filterRect))
       {
         scrollType = ScrollType.Filters;
       }

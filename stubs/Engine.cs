@@ -242,7 +242,10 @@ namespace UnityEngine
     public static float timeScale = 1;
   }
 
-  public enum SleepTimeout { NeverSleep = -1 }
+  public static class SleepTimeout
+  {
+    public const int NeverSleep = -1;
+  }
 
   public static class Screen
   {
