@@ -126,14 +126,14 @@ public class MenuManager : MonoBehaviour, IGUI
     playerName = PlayerPrefs.GetString("PlayerName");
     playerNamePrev = PlayerPrefs.GetString("PlayerName");
     if (!PlayerPrefs.HasKey("IsSoundOn")) PlayerPrefs.SetInt("IsSoundOn", 1);	
-    this.startAtMaxWave = (PlayerPrefs.GetInt("StartMaxWave", 1) == 1) ? true : false;
-    isSoundOn = (PlayerPrefs.GetInt("IsSoundOn") == 1) ? false : true ;
+    this.startAtMaxWave = PlayerPrefs.GetInt("StartMaxWave", 1) == 1;
+    isSoundOn = PlayerPrefs.GetInt("IsSoundOn") != 1;
     isSoundOnPrev = !isSoundOn;
     if (!PlayerPrefs.HasKey("IsMusicOn")) PlayerPrefs.SetInt("IsMusicOn", 1);	
-    isMusicOn = (PlayerPrefs.GetInt("IsMusicOn") == 1) ? false : true ;
+    isMusicOn = PlayerPrefs.GetInt("IsMusicOn") != 1;
     isMusicOnPrev = !isMusicOn;
     if (!PlayerPrefs.HasKey("IsJoystickOn")) PlayerPrefs.SetInt("IsJoystickOn", 0);	
-    isJoystickOn = (PlayerPrefs.GetInt("IsJoystickOn") == 1) ? false : true ;
+    isJoystickOn = PlayerPrefs.GetInt("IsJoystickOn") != 1;
     isJoystickOnPrev = !isJoystickOn;
     if (!PlayerPrefs.HasKey("Sensitivity")) PlayerPrefs.SetFloat("Sensitivity", 2f);
     sensitivity = PlayerPrefs.GetFloat("Sensitivity", 2f);
@@ -526,7 +526,7 @@ public class MenuManager : MonoBehaviour, IGUI
       PlayerPrefs.SetInt("IsSinglePlayer", 0);	
       menuState = MenuState.ModeSelection;
       isDisconnecting = false;
-      PhotonNetwork.lobby = new TypedLobby("MultiPlayLobby", LobbyType.Default); ;
+      PhotonNetwork.lobby = new TypedLobby("MultiPlayLobby", LobbyType.Default);
       if (!PhotonNetwork.connected) StartCoroutine(ConnectToPhoton());
       ToggleDisableObjects(false);
       NotificationManager.RegisterNotifications();
@@ -894,7 +894,6 @@ public class MenuManager : MonoBehaviour, IGUI
           RoomOptions ro = new RoomOptions();
           ro.customRoomProperties = roomData;
           ro.cleanupCacheOnLeave = false;
-          ro.customRoomProperties = roomData;
           ro.maxPlayers = 12;
           ro.isOpen = true;
           ro.isVisible = false;
@@ -1195,7 +1194,6 @@ public class MenuManager : MonoBehaviour, IGUI
           RoomOptions ro = new RoomOptions();
           ro.customRoomProperties = roomData;
           ro.cleanupCacheOnLeave = false;
-          ro.customRoomProperties = roomData;
           ro.maxPlayers = 4;
           ro.isOpen = true;
           ro.isVisible = false;
@@ -1244,7 +1242,6 @@ public class MenuManager : MonoBehaviour, IGUI
         RoomOptions ro = new RoomOptions();
         ro.customRoomProperties = roomData;
         ro.cleanupCacheOnLeave = false;
-        ro.customRoomProperties = roomData;
         ro.maxPlayers = 12;
         ro.isOpen = true;
         ro.isVisible = false;
