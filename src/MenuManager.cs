@@ -957,8 +957,7 @@ public class MenuManager : MonoBehaviour, IGUI
       // Taps on the tiles are ignored while a drag is in progress.
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby(GameMode.Survival.ToString(), LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby(GameMode.Survival.ToString(), LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.Survival);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.Survival;
@@ -968,8 +967,7 @@ public class MenuManager : MonoBehaviour, IGUI
       GUI.DrawTexture(modeSelectionTexture, modeSelectionTextures[1]);
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby(GameMode.Deathmatch.ToString(), LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby(GameMode.Deathmatch.ToString(), LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.Deathmatch);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.Deathmatch;
@@ -979,8 +977,7 @@ public class MenuManager : MonoBehaviour, IGUI
       GUI.DrawTexture(modeSelectionTexture, modeSelectionTextures[2]);
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby(GameMode.TeamDeathmatch.ToString(), LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby(GameMode.TeamDeathmatch.ToString(), LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.TeamDeathmatch);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.TeamDeathmatch;
@@ -990,8 +987,7 @@ public class MenuManager : MonoBehaviour, IGUI
       GUI.DrawTexture(modeSelectionTexture, modeSelectionTextures[3]);
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby(GameMode.CaptureTheFlag.ToString(), LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby(GameMode.CaptureTheFlag.ToString(), LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.CaptureTheFlag);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.CaptureTheFlag;
@@ -1001,8 +997,7 @@ public class MenuManager : MonoBehaviour, IGUI
       GUI.DrawTexture(modeSelectionTexture, modeSelectionTextures[4]);
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby(GameMode.ZombieInfection.ToString(), LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby(GameMode.ZombieInfection.ToString(), LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.ZombieInfection);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.ZombieInfection;
@@ -1012,8 +1007,7 @@ public class MenuManager : MonoBehaviour, IGUI
       GUI.DrawTexture(modeSelectionTexture, modeSelectionTextures[5]);
       if (!isModeScrolling && GUI.Button(modeSelectionTexture, string.Empty, skin.customStyles[2]))
       {
-        TypedLobby tempLobby = new TypedLobby("HostageRandomescue", LobbyType.Default);
-        PhotonNetwork.JoinLobby(tempLobby);
+        PhotonNetwork.JoinLobby(new TypedLobby("HostageRandomescue", LobbyType.Default));
         PlayerPrefs.SetInt("GameMode", (int)GameMode.HostageRescue);
         menuState = MenuState.FetchingRoomList;
         gameMode = GameMode.HostageRescue;
