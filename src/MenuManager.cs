@@ -213,18 +213,18 @@ public class MenuManager : MonoBehaviour, IGUI
       if(www.error == null) {           
         try
         {
-          XmlDocument dox = new XmlDocument();
+          XmlDocument doc = new XmlDocument();
           // With no resolver, the document cannot pull in external DTDs or entities.
-          dox.XmlResolver = null;
-          dox.LoadXml(www.text);
+          doc.XmlResolver = null;
+          doc.LoadXml(www.text);
           // Any missing node or unparsable number lands in the empty catch. Values set before the
           // failure stay, and the rest keep their previous values.
-          region = dox.DocumentElement.SelectSingleNode("cob").SelectSingleNode("photonregion").InnerText;
+          region = doc.DocumentElement.SelectSingleNode("cob").SelectSingleNode("photonregion").InnerText;
           // The region is stored so ConnectToPhoton can read it even on launches where this fetch
           // fails.
           PlayerPrefs.SetString("NetworkRegion", region);
-          MenuManager.initAds = (dox.DocumentElement.SelectSingleNode("cob").SelectSingleNode("initad").InnerText == "1");
-          Mivalix.Ads.AdManager.minInterstitialDisplayPeriodInSec = int.Parse ( dox.DocumentElement.SelectSingleNode("cob").SelectSingleNode("adperiodsec").InnerText);
+          MenuManager.initAds = (doc.DocumentElement.SelectSingleNode("cob").SelectSingleNode("initad").InnerText == "1");
+          Mivalix.Ads.AdManager.minInterstitialDisplayPeriodInSec = int.Parse ( doc.DocumentElement.SelectSingleNode("cob").SelectSingleNode("adperiodsec").InnerText);
         }
         catch {}
       } 
